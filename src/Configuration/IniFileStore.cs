@@ -1,0 +1,91 @@
+using System;
+using System.Collections.Generic;
+using System.Text;
+
+namespace Configuration
+{
+  /// <summary>
+  /// Text transform in both directions, for values kept in the store.
+  /// </summary>
+  interface ITextCodec
+  {
+    String Encode(String text);
+    String Decode(String text);
+  }
+  class IniFileStore : SettingsStore
+  {
+    /// <summary>
+    /// cb holds the INI file path that is given to every profile API call.
+    /// </summary>
+    public IniFileStore(String path) { cb = path; }
+    private List<SettingEntry> ParseSection(Byte[] buffer, String section)
+    {
+      List<SettingEntry> entries = new List<SettingEntry>();
+      Int32 start = 0;
+      // The buffer holds key=value entries, each ending in a zero byte, within 4096 bytes.
+      while (start < 4096)
+      {
+        Int32 end = start;
+        // The end == 4096 test only runs after buffer[end] is read, so an entry with no ending
+        // zero reads past the buffer.
+        while (buffer[end] != 0)
+        {
+          if (end == 4096) { break; }
+          end++;
+        }
+        if (start != end)
+        {
+          // Entries are decoded as Shift-JIS. A line without '=' makes IndexOf return -1 and
+          // Substring throw.
+          String line = Encoding.GetEncoding("sjis").GetString(buffer, start, end - start);
+          entries.Add(new SettingEntry(section, line.Substring(0, line.IndexOf('=')), line.Substring(line.IndexOf('=') + 1)));
+        }
+        start = end + 1;
+      }
+      return entries;
+    }
+    protected override String ReadValue(String key, String defaultValue, String section)
+    {
+      StringBuilder result = new StringBuilder(4096);
+      IniFileStore.GetPrivateProfileString(section, key, defaultValue, result, 4096, cb);
+      return result.ToString();
+    }
+    protected override List<SettingEntry> ReadSection(String section)
+    {
+      Byte[] buffer = new Byte[4096];
+      IniFileStore.GetPrivateProfileSection(section, buffer, 4096, cb);
+      List<SettingEntry> entries = ParseSection(buffer, section);
+
+      return entries;
+    }
+    /// <summary>
+    /// A null key clears the whole section. Otherwise the section is read, cleared and written back
+    /// without that key.
+    /// </summary>
+    protected override void WriteSection(String key, String section)
+    {
+      if (key == null)
+      {
+        IniFileStore.WritePrivateProfileSection(section, null, cb);
+        return;
+      }
+
+      List<SettingEntry> entries = this.GetEntries(section);
+
+      // Entries must be read before this clear, or nothing is left to write back.
+      IniFileStore.WritePrivateProfileSection(section, null, cb);
+
+      foreach (SettingEntry entry in entries)
+      {
+        if (!entry.Value.ToLower().Equals(key.ToLower()))
+        {
+          this.SetValue(entry.Value, entry.SectionName, section);
+        }
+      }
+    }
+    protected override void SetValue(String key, String value, String section)
+    {
+      IniFileStore.WritePrivateProfileString(section, key, value, cb);
+    }
+  }
+}
