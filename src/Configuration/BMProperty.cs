@@ -100,7 +100,7 @@ namespace Configuration
         abstract protected List<SettingEntry> GetEntries (string group);
         abstract protected void SetValue (string key, string value, string group);
         abstract protected void DeleteValue (string key, string group);
-        private void SetValue (string key, string value)
+        internal void SetValue (string key, string value)
         { 
             string trans;
             // Values are encoded only when flipNaming is set and a codec is present; otherwise the
@@ -178,6 +178,18 @@ namespace Configuration
                     default: return;
                 };
                 IsLoaded = true;
+            }
+
+            public void SetValue (object value)
+            {
+                if (MemberKind == MemberTypes.Property)
+                {
+                    ((PropertyInfo)member).SetValue (objectToUse, value, null);
+                }
+                else
+                {
+                    ((FieldInfo)member).SetValue (objectToUse, value);
+                }
             }
         }
 

@@ -10,9 +10,46 @@ namespace Configuration {
     /// </summary>
     internal class ComparerProvider: IIniSectionLoader {
 
+        public SettingsStore.ValueHandler[] LoadSections(SettingsStore store) {
+            return new SettingsStore.ValueHandler[] {
+                new PointMatcher(store),
+                new SizeMatcher(store),
+                new SizeFMatcher(store),
+                new FontMatcher(store),
+                new PrintDocumentMatcher(store),
+                new ColorMatcher(store)
+            };
+        }
+
         /// <summary>
-        /// Declares only the "_X" and "_Y" suffixes and inherits all matching from the base
-        /// handler.
+        /// Writes each part under the key followed by its suffix, or deletes them all when the
+        /// value equals its default.
+        /// </summary>
+        private static void SaveParts(SettingsStore store, string key, bool isDefault, string[] suffixes, params object[] parts) {
+            for (int index = 0; index < suffixes.Length; index++) {
+                if (isDefault) {
+                    store.DeleteValue(key + suffixes[index]);
+                } else {
+                    store.SetValue(key + suffixes[index], parts[index].ToString());
+                }
+            }
+        }
+
+        /// <summary>
+        /// Unreadable text gives the default, as a missing key does.
+        /// </summary>
+        private static int LoadInt(SettingsStore store, string key, int defaultValue) {
+            int value;
+            return int.TryParse(store.GetValue(key, defaultValue.ToString()), out value) ? value : defaultValue;
+        }
+
+        private static float LoadFloat(SettingsStore store, string key, float defaultValue) {
+            float value;
+            return float.TryParse(store.GetValue(key, defaultValue.ToString()), out value) ? value : defaultValue;
+        }
+
+        /// <summary>
+        /// Stores a point as two numbers, under the key with the "_X" and "_Y" suffixes.
         /// </summary>
         private class PointMatcher: SettingsStore.ValueHandler {
             private const string XSuffix = "_X";
@@ -21,11 +58,45 @@ namespace Configuration {
 
             public PointMatcher(SettingsStore store): base(store) {
             }
+
+            public override object LoadValue(string key, object defaultValue) {
+                Point point = (Point)defaultValue;
+                return new Point(LoadInt(Store, key + XSuffix, point.X), LoadInt(Store, key + YSuffix, point.Y));
+            }
+
+            public override void SaveValue(string key, object value, object defaultValue) {
+                Point point = (Point)value;
+                SaveParts(Store, key, point.Equals(defaultValue), new string[] { XSuffix, YSuffix }, point.X, point.Y);
+            }
+
+            public override bool IsMatchingValue(object value) {
+                return value.GetType() == typeof(Point);
+            }
+
+            public override bool IsMatchingType(Type type) {
+                return type == typeof(Point);
+            }
+
+            protected override object DefaultValue {
+                get {
+                    return Point.Empty;
+                }
+            }
         }
 
         private class SizeMatcher: SettingsStore.ValueHandler {
 
             public SizeMatcher(SettingsStore store): base(store) {
+            }
+
+            public override object LoadValue(string key, object defaultValue) {
+                Size size = (Size)defaultValue;
+                return new Size(LoadInt(Store, key + "_Width", size.Width), LoadInt(Store, key + "_Height", size.Height));
+            }
+
+            public override void SaveValue(string key, object value, object defaultValue) {
+                Size size = (Size)value;
+                SaveParts(Store, key, defaultValue != null && AreEqual(size, (Size)defaultValue), new string[] { "_Width", "_Height" }, size.Width, size.Height);
             }
 
             /// <summary>
@@ -65,6 +136,16 @@ namespace Configuration {
         private class SizeFMatcher: SettingsStore.ValueHandler {
 
             public SizeFMatcher(SettingsStore store): base(store) {
+            }
+
+            public override object LoadValue(string key, object defaultValue) {
+                SizeF size = (SizeF)defaultValue;
+                return new SizeF(LoadFloat(Store, key + "_Width", size.Width), LoadFloat(Store, key + "_Height", size.Height));
+            }
+
+            public override void SaveValue(string key, object value, object defaultValue) {
+                SizeF size = (SizeF)value;
+                SaveParts(Store, key, defaultValue != null && AreEqual(size, (SizeF)defaultValue), new string[] { "_Width", "_Height" }, size.Width, size.Height);
             }
 
             /// <summary>
@@ -107,6 +188,20 @@ namespace Configuration {
             }
 
             /// <summary>
+            /// The stored family, size and style are read into a font of the default's unit and
+            /// character set.
+            /// </summary>
+            public override object LoadValue(string key, object defaultValue) {
+                Font font = (Font)defaultValue;
+                return new Font(Store.GetValue(key + "_Name", font.FontFamily.Name), LoadFloat(Store, key + "_Size", font.Size), (FontStyle)LoadInt(Store, key + "_Style", (int)font.Style), font.Unit, font.GdiCharSet);
+            }
+
+            public override void SaveValue(string key, object value, object defaultValue) {
+                Font font = (Font)value;
+                SaveParts(Store, key, defaultValue != null && AreEqual(font, (Font)defaultValue), new string[] { "_Name", "_Size", "_Style" }, font.FontFamily.Name, font.Size, (int)font.Style);
+            }
+
+            /// <summary>
             /// Two fonts count as equal when family name, size and style agree; unit and character
             /// set are not compared.
             /// </summary>
@@ -141,6 +236,30 @@ namespace Configuration {
         private class PrintDocumentMatcher: SettingsStore.ValueHandler {
 
             public PrintDocumentMatcher(SettingsStore store): base(store) {
+            }
+
+            /// <summary>
+            /// Applies the stored margins, orientation and paper kind to the document handed in
+            /// and returns it.
+            /// </summary>
+            public override object LoadValue(string key, object defaultValue) {
+                PrintDocument document = (PrintDocument)defaultValue;
+                PageSettings page = document.DefaultPageSettings;
+                page.Margins = new Margins(LoadInt(Store, key + "_Left", page.Margins.Left), LoadInt(Store, key + "_Right", page.Margins.Right), LoadInt(Store, key + "_Top", page.Margins.Top), LoadInt(Store, key + "_Bottom", page.Margins.Bottom));
+                page.Landscape = Store.GetValue(key + "_Landscape", page.Landscape.ToString()) == bool.TrueString;
+                PaperKind kind = (PaperKind)LoadInt(Store, key + "_PaperKind", (int)page.PaperSize.Kind);
+                foreach (PaperSize paperSize in document.PrinterSettings.PaperSizes) {
+                    if (paperSize.Kind == kind) {
+                        page.PaperSize = paperSize;
+                    }
+                }
+                return document;
+            }
+
+            public override void SaveValue(string key, object value, object defaultValue) {
+                PageSettings page = ((PrintDocument)value).DefaultPageSettings;
+                SaveParts(Store, key, defaultValue != null && AreEqual((PrintDocument)value, (PrintDocument)defaultValue), new string[] { "_Left", "_Right", "_Top", "_Bottom", "_Landscape", "_PaperKind" },
+                    page.Margins.Left, page.Margins.Right, page.Margins.Top, page.Margins.Bottom, page.Landscape, (int)page.PaperSize.Kind);
             }
 
             /// <summary>
@@ -192,6 +311,14 @@ namespace Configuration {
         private class ColorMatcher: SettingsStore.ValueHandler {
 
             public ColorMatcher(SettingsStore store): base(store) {
+            }
+
+            public override object LoadValue(string key, object defaultValue) {
+                return Color.FromArgb(LoadInt(Store, key, ((Color)defaultValue).ToArgb()));
+            }
+
+            public override void SaveValue(string key, object value, object defaultValue) {
+                SaveParts(Store, key, value.Equals(defaultValue), new string[] { string.Empty }, ((Color)value).ToArgb());
             }
 
             public override bool IsMatchingValue(object value) {

@@ -12,8 +12,9 @@ namespace Configuration
     String Encode(String text);
     String Decode(String text);
   }
-  class IniFileStore : SettingsStore
+  partial class IniFileStore : SettingsStore
   {
+    private String cb;
     /// <summary>
     /// cb holds the INI file path that is given to every profile API call.
     /// </summary>
@@ -44,13 +45,13 @@ namespace Configuration
       }
       return entries;
     }
-    protected override String ReadValue(String key, String defaultValue, String section)
+    protected override String GetValue(String key, String defaultValue, String section)
     {
       StringBuilder result = new StringBuilder(4096);
       IniFileStore.GetPrivateProfileString(section, key, defaultValue, result, 4096, cb);
       return result.ToString();
     }
-    protected override List<SettingEntry> ReadSection(String section)
+    protected override List<SettingEntry> GetEntries(String section)
     {
       Byte[] buffer = new Byte[4096];
       IniFileStore.GetPrivateProfileSection(section, buffer, 4096, cb);
@@ -62,7 +63,7 @@ namespace Configuration
     /// A null key clears the whole section. Otherwise the section is read, cleared and written back
     /// without that key.
     /// </summary>
-    protected override void WriteSection(String key, String section)
+    protected override void DeleteValue(String key, String section)
     {
       if (key == null)
       {

@@ -1,6 +1,7 @@
 using System;
 using System.Windows.Forms;
 using System.Drawing;
+using Configuration;
 
 namespace App.PieChart {
     /// <summary>
@@ -215,6 +216,7 @@ namespace App.PieChart {
         /// Hides Control.Text so the slice text is read from the inner text box, not the user
         /// control caption.
         /// </summary>
+        [Setting("Text")]
         public new string Text {
             get {
                 return textBox.Text;
@@ -227,6 +229,7 @@ namespace App.PieChart {
         /// <summary>
         /// 割合
         /// </summary>
+        [Setting("Rate")]
         public int Rate {
             get {
                 // The cast drops any fraction; with the default settings the control holds whole
@@ -243,6 +246,7 @@ namespace App.PieChart {
         /// <summary>
         /// 項目の色
         /// </summary>
+        [Setting("Color")]
         public Color SliceColor {
             get {
                 return colorPanel.BackColor;
@@ -255,6 +259,7 @@ namespace App.PieChart {
         /// <summary>
         /// 項目のフォント
         /// </summary>
+        [Setting("Font")]
         public Font LabelFont {
             get {
                 return labelFont;
@@ -269,6 +274,7 @@ namespace App.PieChart {
         /// <summary>
         /// 項目の文字色
         /// </summary>
+        [Setting("FontColor")]
         public Color LabelColor {
             get {
                 return labelColor;
@@ -283,6 +289,7 @@ namespace App.PieChart {
         /// <summary>
         /// 項目ごとのフォントを使用
         /// </summary>
+        [Setting("LocalFont")]
         public bool LocalFont {
             get {
                 return localFontCheckBox.Checked;
@@ -295,6 +302,7 @@ namespace App.PieChart {
         /// <summary>
         /// 項目内の文字を縦書で配置
         /// </summary>
+        [Setting("Vertical")]
         public bool VerticalText {
             get {
                 return verticalCheckBox.Checked;

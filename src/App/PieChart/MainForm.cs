@@ -7,6 +7,7 @@ using System.Drawing.Text;
 using System.IO;
 using System.Windows.Forms;
 using Configuration;
+using PieSlice = App.PieChart.PieChartRenderer.PieSlice;
 
 namespace App.PieChart {
 partial class MainForm : Form {
@@ -202,6 +203,57 @@ text = text + "・" + setting.Text + "\r\n";
 }
 }
 Clipboard.SetText(text);
+}
+
+// Every input of the chart, restored by LoadSettings and saved by SaveSettings.
+[Setting("Title")]
+private string TitleText { get { return _Title.Text; } set { _Title.Text = value; } }
+[Setting("TitleFont")]
+private Font TitleFont { get { return _Title.Font; } set { _Title.Font = value; } }
+[Setting("TitleColor")]
+private Color TitleColor { get { return _Title.ForeColor; } set { _Title.ForeColor = value; } }
+[Setting("LabelFont")]
+private Font LabelFont { get { return _FontName.Font; } set { _FontName.Font = value; } }
+[Setting("LabelColor")]
+private Color LabelColor { get { return _FontName.ForeColor; } set { _FontName.ForeColor = value; } }
+[Setting("ImageWidth")]
+private int ImageWidth { get { return (int)_ImageWidth.Value; } set { _ImageWidth.Value = value; } }
+[Setting("ImageHeight")]
+private int ImageHeight { get { return (int)_ImageHeight.Value; } set { _ImageHeight.Value = value; } }
+[Setting("GraphWidth")]
+private int GraphWidth { get { return (int)_GraphWidth.Value; } set { _GraphWidth.Value = value; } }
+[Setting("GraphHeight")]
+private int GraphHeight { get { return (int)_GraphHeight.Value; } set { _GraphHeight.Value = value; } }
+[Setting("LineWidth")]
+private int LineWidth { get { return (int)_LineWidth.Value; } set { _LineWidth.Value = value; } }
+[Setting("Clumsiness")]
+private int Clumsiness { get { return _YurakiCombo.SelectedIndex; } set { _YurakiCombo.SelectedIndex = value; } }
+[Setting("AutoBalance")]
+private bool AutoBalance { get { return _AutoBalance.Checked; } set { _AutoBalance.Checked = value; } }
+[Setting("AutoSort")]
+private bool AutoSort { get { return _AutoSort.Checked; } set { _AutoSort.Checked = value; } }
+[Setting("StringInGraph")]
+private bool StringInGraph { get { return _StringInGraph.Checked; } set { _StringInGraph.Checked = value; } }
+
+private void LoadSettings() {
+_settings.Section = "Setting";
+_settings.Load(this);
+foreach (AreaSettingEditor setting in _areaSettings) {
+// Suppressed while it loads, so that auto balance leaves the saved rates as they are.
+setting.IsSuppressed = true;
+_settings.Section = "Area" + setting.Number;
+_settings.Load(setting);
+setting.IsSuppressed = false;
+}
+}
+
+private void SaveSettings() {
+_settings.Section = "Setting";
+_settings.Save(this);
+foreach (AreaSettingEditor setting in _areaSettings) {
+_settings.Section = "Area" + setting.Number;
+_settings.Save(setting);
+}
 }
 }
 }

@@ -540,6 +540,25 @@ namespace App.PieChart {
         }
 
         /// <summary>
+        /// 中心から外周までの線
+        /// </summary>
+        private PointF[] CreateEdgeLine(Graphics g, Pen pen, PointF center, PointF location) {
+            // Four steps from the centre to the outline point. The inner points wobble by up to
+            // leaderGap like the outline; the ends stay put, so every edge meets the centre and the
+            // outline.
+            PointF[] points = new PointF[5];
+            for (int i = 0; i < points.Length; i++) {
+                float rate = i / (float)(points.Length - 1);
+                points[i] = new PointF(center.X + (location.X - center.X) * rate, center.Y + (location.Y - center.Y) * rate);
+                if (0 < i && i < points.Length - 1) {
+                    points[i].X += Jitter(leaderGap, 0);
+                    points[i].Y += Jitter(leaderGap, 0);
+                }
+            }
+            return points;
+        }
+
+        /// <summary>
         /// 円の座標を計算
         /// </summary>
         private void CreateOutline(Graphics g, Pen pen, PointF center, SizeF radius) {
@@ -562,10 +581,8 @@ namespace App.PieChart {
                     nextStep += 10;
                 }
 
-                // The "* 360 / 360f" leaves the angle unchanged, and the whole line yields
-                // angle/360 turns times 2π only when angle is in turns; here angle is in degrees,
-                // so 3 becomes 6π, a whole number of turns.
-                float radian = angle * 360 / 360f * 2 * 3.1415927f;
+                // Degrees to radians: angle / 360 turns times 2π, so 90 becomes π/2.
+                float radian = angle / 360f * 2 * 3.1415927f;
                 float x = (float)Math.Sin(radian) * (float)radius.Width + center.X;
                 float y = -(float)Math.Cos(radian) * (float)radius.Height + center.Y;
                 // The same offset is added to x and y, so the point moves along a diagonal rather
