@@ -1,4 +1,4 @@
-using System;
+using System.Collections.Generic;
 using System.Reflection;
 
 namespace Configuration
@@ -74,7 +74,7 @@ namespace Configuration
             }
         }
 
-        private System.Collections.Generic.IEnumerable<MemberBinding> GetBindings (object target)
+        private IEnumerable<MemberBinding> GetBindings (object target)
         {
             foreach (MemberInfo member in target.GetType ().GetMembers (BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
             {
