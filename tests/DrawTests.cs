@@ -78,6 +78,18 @@ namespace PieChart.Tests {
             Assert.False(AnyPixel(image, Around(288, 1.04), c => c.GetBrightness() < 0.5));
         }
 
+        [Fact]
+        public void A_label_too_long_for_one_line_is_wrapped_inside_its_slice() {
+            Item(form, 3).Text = "データデータデータデータ";
+
+            Bitmap image = Draw();
+
+            // On one line at three quarters of the radius it would reach past the circle's left
+            // edge (x = 20); wrapped, it stays in item 3's slice.
+            Assert.True(AnyPixel(image, new Rectangle(35, 105, 95, 30), c => c.GetBrightness() < 0.5));
+            Assert.False(AnyPixel(image, new Rectangle(0, 100, 16, 40), c => c.GetBrightness() < 0.5));
+        }
+
         private static Rectangle Around(double degrees, double rate) {
             double radian = degrees / 180 * Math.PI;
             return new Rectangle((int)(150 + Math.Sin(radian) * 130 * rate) - 2, (int)(150 - Math.Cos(radian) * 130 * rate) - 2, 5, 5);
