@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.Drawing.Drawing2D;
 using System.IO;
 using System.Windows.Forms;
 using App.PieChart;
@@ -88,6 +89,45 @@ namespace PieChart.Tests {
             // edge (x = 20); wrapped, it stays in item 3's slice.
             Assert.True(AnyPixel(image, new Rectangle(35, 105, 95, 30), c => c.GetBrightness() < 0.5));
             Assert.False(AnyPixel(image, new Rectangle(0, 100, 16, 40), c => c.GetBrightness() < 0.5));
+        }
+
+        /// <summary>
+        /// Fits "データ" into the outline with DrawRichLabel's padding, on the image cleared to white.
+        /// </summary>
+        private static bool DrawFitted(FittedTextRenderer renderer, Font font, Bitmap image, params PointF[] outline) {
+            renderer.TextFont = font;
+            renderer.TextColor = Color.Black;
+            renderer.Padding = 3f;
+            using (Graphics graphics = Graphics.FromImage(image))
+            using (GraphicsPath path = new GraphicsPath()) {
+                graphics.Clear(Color.White);
+                path.AddLines(outline);
+                return renderer.DrawFitted(graphics, path, "データ");
+            }
+        }
+
+        [Fact]
+        public void A_label_that_fits_only_low_in_its_slice_is_still_drawn_inside_it() {
+            // A slice pointing up, as at the bottom of the chart: the label fits only nearer its
+            // foot than its tip, so every layout of it is balanced.
+            using (Font font = new Font(FontFamily.GenericSansSerif, 9f))
+            using (Bitmap image = new Bitmap(100, 100)) {
+                Assert.True(DrawFitted(new FittedTextRenderer(), font, image, new PointF(50, 0), new PointF(90, 40), new PointF(10, 40), new PointF(50, 0)));
+                Assert.True(AnyPixel(image, new Rectangle(10, 0, 80, 40), c => c.GetBrightness() < 0.5));
+            }
+        }
+
+        [Fact]
+        public void A_horizontal_label_after_a_vertical_one_is_drawn_in_its_box() {
+            FittedTextRenderer renderer = new FittedTextRenderer();
+            PointF[] box = { new PointF(10, 10), new PointF(90, 10), new PointF(90, 90), new PointF(10, 90), new PointF(10, 10) };
+            using (Font font = new Font(FontFamily.GenericSansSerif, 9f))
+            using (Font vertical = new Font(font.FontFamily, font.Size, font.Style, font.Unit, font.GdiCharSet, true))
+            using (Bitmap image = new Bitmap(100, 100)) {
+                DrawFitted(renderer, vertical, image, box);
+                Assert.True(DrawFitted(renderer, font, image, box));
+                Assert.True(AnyPixel(image, new Rectangle(10, 10, 80, 80), c => c.GetBrightness() < 0.5));
+            }
         }
 
         private static Rectangle Around(double degrees, double rate) {

@@ -330,15 +330,16 @@ namespace App.PieChart {
         private void colorPanel_Click(object sender, EventArgs e) {
             Panel panel = (Panel)sender;
 
-            ColorDialog dialog = new ColorDialog();
-            dialog.Color = panel.BackColor;
-            DialogResult result = dialog.ShowDialog();
-            if (result != DialogResult.OK) {
-                return;
+            using (ColorDialog dialog = new ColorDialog()) {
+                dialog.Color = panel.BackColor;
+                DialogResult result = dialog.ShowDialog();
+                if (result != DialogResult.OK) {
+                    return;
+                }
+                // Only the colour shown is changed; this raises no Changed, so the chart does not
+                // redraw on a colour pick.
+                panel.BackColor = dialog.Color;
             }
-            // Only the colour shown is changed; this raises no Changed, so the chart does not
-            // redraw on a colour pick.
-            panel.BackColor = dialog.Color;
         }
 
         /// <summary>
@@ -360,22 +361,23 @@ namespace App.PieChart {
         }
 
         private void fontButton_Click(object sender, EventArgs e) {
-            FontDialog dialog = new FontDialog();
-            dialog.Font = labelFont;
-            dialog.Color = labelColor;
-            dialog.ShowColor = true;
-            dialog.AllowVerticalFonts = false;
-            DialogResult result = dialog.ShowDialog();
-            if (result != DialogResult.OK) {
-                return;
+            using (FontDialog dialog = new FontDialog()) {
+                dialog.Font = labelFont;
+                dialog.Color = labelColor;
+                dialog.ShowColor = true;
+                dialog.AllowVerticalFonts = false;
+                DialogResult result = dialog.ShowDialog();
+                if (result != DialogResult.OK) {
+                    return;
+                }
+
+                // The result replaces the stored font and colour even when the Individual box is
+                // cleared; the text box shows them only once it is checked.
+                labelFont = dialog.Font;
+                labelColor = dialog.Color;
+
+                UpdateTextFont();
             }
-
-            // The result replaces the stored font and colour even when the Individual box is
-            // cleared; the text box shows them only once it is checked.
-            labelFont = dialog.Font;
-            labelColor = dialog.Color;
-
-            UpdateTextFont();
         }
 
         /// <summary>

@@ -66,10 +66,11 @@ namespace App.PieChart
           if (balanced) { break; }
         }
       }
-      // Fails when every layout that fit was balanced, even if shortest holds one.
-      if (chosen == null) { return false; }
+      // Fails only when no layout fit. When every layout that fit was balanced, the shortest is
+      // drawn.
+      if (shortest == null) { return false; }
       // A shorter layout wins over the chosen one.
-      if (shortest.Count < chosen.Count) { chosen = shortest; }
+      if (chosen == null || shortest.Count < chosen.Count) { chosen = shortest; }
       foreach (TextFitterBase.TextLine line in chosen)
       {
         this.DrawLine(canvas, line.Text, line.Bounds);
@@ -81,11 +82,13 @@ namespace App.PieChart
       if (textFont.GdiVerticalFont)
       {
         format.FormatFlags = StringFormatFlags.DirectionVertical;
-        canvas.DrawString(text, textFont, new SolidBrush(textColor), bounds, format);
+        using (SolidBrush brush = new SolidBrush(textColor)) { canvas.DrawString(text, textFont, brush, bounds, format); }
       }
       else
       {
-        canvas.DrawString(text, textFont, new SolidBrush(textColor), bounds, format);
+        // The format is shared, so a vertical flag left by an earlier vertical font is cleared.
+        format.FormatFlags &= ~StringFormatFlags.DirectionVertical;
+        using (SolidBrush brush = new SolidBrush(textColor)) { canvas.DrawString(text, textFont, brush, bounds, format); }
       }
     }
   }

@@ -189,6 +189,7 @@ namespace App.PieChart
         if (maxLines <= lines.Count)
         {
           State = FitState.TooLong;
+          verticalFormat.Dispose();
           return null;
         }
 
@@ -203,6 +204,8 @@ namespace App.PieChart
 
         // 矩形取得
         RectangleF bounds = new RectangleF(position, size);
+        // The column ends at the right edge, so it starts its own width to the left.
+        bounds.X -= size.Width;
         bounds.Y -= Padding;
         bounds.Height += Padding * 2;
 
@@ -241,6 +244,7 @@ namespace App.PieChart
         if (position.X < area.Left)
         {
           this.State = FitState.Exhausted;
+          verticalFormat.Dispose();
           return null;
         }
       }
@@ -260,6 +264,7 @@ namespace App.PieChart
       }
 
       this.State = FitState.Fit;
+      verticalFormat.Dispose();
       return lines;
     }
     protected override SizeF MeasureText(String text, Font font, Int32 width, StringFormat format)

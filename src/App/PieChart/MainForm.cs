@@ -61,6 +61,10 @@ renderer.AddSlice(new PieSlice(setting.Rate, setting.Text, setting.SliceColor, s
 renderer.AddSlice(new PieSlice(setting.Rate, setting.Text, setting.SliceColor, setting.VerticalText));
 }
 }
+// The last image is released before the new one takes its place.
+if (_image != null) {
+_image.Dispose();
+}
 _image = new Bitmap((int)_ImageWidth.Value, (int)_ImageHeight.Value);
 using (Graphics graphics = Graphics.FromImage(_image)) {
 graphics.SmoothingMode = SmoothingMode.HighQuality;
@@ -72,9 +76,12 @@ graphics.TextRenderingHint = TextRenderingHint.ClearTypeGridFit;
 }
 // Pre-fills the whole image with the panel colour so saved files get the same background as the
 // preview.
-graphics.FillRectangle(new SolidBrush(_DrawPanel.BackColor), renderer.PieBounds);
+using (SolidBrush brush = new SolidBrush(_DrawPanel.BackColor)) {
+graphics.FillRectangle(brush, renderer.PieBounds);
+}
 renderer.Draw(graphics);
 }
+renderer.BorderPen.Dispose();
 using (Graphics graphics = _DrawPanel.CreateGraphics()) {
 graphics.DrawImage(_image, new Point(0, 0));
 }
@@ -93,7 +100,7 @@ private void OutputFileSave_Click(object sender, EventArgs e) {
 if (_image == null) {
 return;
 }
-SaveFileDialog dialog = new SaveFileDialog();
+using (SaveFileDialog dialog = new SaveFileDialog()) {
 dialog.Filter = "PNG - PNG|*.png|JPG - JPEG|*.jpg|BMP - ビットマップ|*.bmp";
 dialog.AddExtension = true;
 dialog.FileName = DateTime.Now.ToString("yyyyMMdd-HHmmss");
@@ -111,6 +118,7 @@ format = ImageFormat.Bmp;
 break;
 }
 _image.Save(dialog.FileName, format);
+}
 }
 
 /// <summary>
@@ -135,7 +143,7 @@ _DrawPanel.Height = (int)_ImageHeight.Value;
 }
 
 private void SelectFont(Control control) {
-FontDialog dialog = new FontDialog();
+using (FontDialog dialog = new FontDialog()) {
 dialog.Font = control.Font;
 dialog.Color = control.ForeColor;
 dialog.ShowColor = true;
@@ -145,6 +153,7 @@ return;
 }
 control.Font = dialog.Font;
 control.ForeColor = dialog.Color;
+}
 }
 
 private void AreaSetting_Changed(object sender, EventArgs e) {

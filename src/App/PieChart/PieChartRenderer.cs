@@ -253,7 +253,7 @@ namespace App.PieChart {
 
             // 見出し線設定
             center.X += Jitter(leaderGap * 2, 0);
-            center.X += Jitter(leaderGap * 2, 0);
+            center.Y += Jitter(leaderGap * 2, 0);
             DrawSlices(g, center, radius);
 
             // 割合描画
@@ -272,10 +272,12 @@ namespace App.PieChart {
             SizeF size = g.MeasureString(this.title, this.titleFont);
 
             // 位置
-            PointF location = new PointF((this.pieBounds.Width - size.Width) / 2, this.pieBounds.Height - size.Height * 1.2f);
+            PointF location = new PointF(this.pieBounds.X + (this.pieBounds.Width - size.Width) / 2, this.pieBounds.Bottom - size.Height * 1.2f);
 
             // 描画
-            g.DrawString(this.title, this.titleFont, new SolidBrush(this.titleColor), location);
+            using (SolidBrush brush = new SolidBrush(this.titleColor)) {
+                g.DrawString(this.title, this.titleFont, brush, location);
+            }
         }
 
         /// <summary>
@@ -334,7 +336,9 @@ namespace App.PieChart {
                 slice.OutlinePoints = points.ToArray();
 
                 // 描画
-                g.FillClosedCurve(new SolidBrush(slice.FillColor), slice.OutlinePoints);
+                using (SolidBrush brush = new SolidBrush(slice.FillColor)) {
+                    g.FillClosedCurve(brush, slice.OutlinePoints);
+                }
                 g.DrawLines(borderPen, slice.OutlinePoints);
 
                 previous = next;
@@ -377,6 +381,7 @@ namespace App.PieChart {
                 }
                 DrawLabel(slice, total, g, center, radius, ref placed);
             }
+            pen.Dispose();
         }
 
         /// <summary>
@@ -398,10 +403,16 @@ namespace App.PieChart {
                 } catch { }
             }
 
-            GraphicsPath path = new GraphicsPath();
-            path.AddLines(slice.OutlinePoints);
+            using (GraphicsPath path = new GraphicsPath()) {
+                path.AddLines(slice.OutlinePoints);
 
-            return renderer.DrawFitted(g, path, slice.Label);
+                bool drawn = renderer.DrawFitted(g, path, slice.Label);
+                // The vertical font made above is this renderer's own.
+                if (renderer.TextFont != this.labelFont && renderer.TextFont != slice.LabelFont) {
+                    renderer.TextFont.Dispose();
+                }
+                return drawn;
+            }
         }
 
         /// <summary>
@@ -467,7 +478,10 @@ namespace App.PieChart {
             } else {
                 bounds = GetLabelBounds(g, slice.Label, font, center, radius, angle, 0.75f);
             }
-            g.DrawString(slice.Label, font, new SolidBrush(slice.LabelFont == null ? this.labelColor : slice.LabelColor), bounds);
+            using (SolidBrush brush = new SolidBrush(slice.LabelFont == null ? this.labelColor : slice.LabelColor)) {
+                g.DrawString(slice.Label, font, brush, bounds);
+            }
+            pen.Dispose();
             // Labels placed inside the circle are recorded too, so outside labels avoid them.
             placed.Add(bounds);
         }
@@ -514,6 +528,7 @@ namespace App.PieChart {
             if (pieBounds.Bottom < bounds.Bottom) {
                 bounds.Y = pieBounds.Bottom - size.Height;
             }
+            pen.Dispose();
 
             return bounds;
         }
