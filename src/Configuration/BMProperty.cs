@@ -115,6 +115,16 @@ namespace Configuration
             }
             SetValue (key, trans, SectionName);
         }
+        /// <summary>
+        /// The text a value is stored as: dates and floats in their round-trip forms, so that
+        /// milliseconds, a date's kind and a float's last digits load back unchanged.
+        /// </summary>
+        internal static string ToText (object value)
+        {
+            if (value is DateTime) return ((DateTime)value).ToString ("o");
+            if (value is float) return ((float)value).ToString ("R");
+            return value.ToString ();
+        }
 
         /// <summary>
         /// Binds one field or property on objectToUse to its setting metadata and snapshots its
@@ -248,8 +258,8 @@ namespace Configuration
             }
         }
         /// <summary>
-        /// Shared handling for value types: values are written with ToString and read back by the
-        /// subclass parser.
+        /// Shared handling for value types: values are written with ToString, dates and floats in
+        /// their round-trip forms, and read back by the subclass parser.
         /// </summary>
         abstract public class TypedHandler<T> : ValueHandler where T : struct
         {
@@ -259,7 +269,7 @@ namespace Configuration
             {
                 // The default is passed as text, so a missing key round-trips through the same
                 // parse as a stored one.
-                return LoadOrDefault (Store.GetValue (key, defaultV.ToString ()));
+                return LoadOrDefault (Store.GetValue (key, ToText (defaultV)));
             }
             public override void SaveValue (string key, object value, object defaultV)
             {
@@ -272,7 +282,7 @@ namespace Configuration
                 }
                 else
                 {
-                    Store.SetValue (key, value.ToString ());
+                    Store.SetValue (key, ToText (value));
                 }
             }
             public override bool IsMatchingValue (object o)
@@ -355,8 +365,8 @@ namespace Configuration
             {
                 DateTime i;
                 // Unparseable text yields default(DateTime), which equals DateTime.MinValue.
-                // Parsing uses the current culture, the same culture ToString used when saving.
-                DateTime.TryParse (s, out i);
+                // The round-trip form keeps the kind; other text is read in the current culture.
+                DateTime.TryParse (s, null, System.Globalization.DateTimeStyles.RoundtripKind, out i);
                 return i;
             }
             protected override object DefaultValue

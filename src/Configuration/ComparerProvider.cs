@@ -30,7 +30,7 @@ namespace Configuration {
                 if (isDefault) {
                     store.DeleteValue(key + suffixes[index]);
                 } else {
-                    store.SetValue(key + suffixes[index], parts[index].ToString());
+                    store.SetValue(key + suffixes[index], SettingsStore.ToText(parts[index]));
                 }
             }
         }
@@ -45,7 +45,7 @@ namespace Configuration {
 
         private static float LoadFloat(SettingsStore store, string key, float defaultValue) {
             float value;
-            return float.TryParse(store.GetValue(key, defaultValue.ToString()), out value) ? value : defaultValue;
+            return float.TryParse(store.GetValue(key, SettingsStore.ToText(defaultValue)), out value) ? value : defaultValue;
         }
 
         /// <summary>

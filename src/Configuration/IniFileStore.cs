@@ -36,10 +36,9 @@ namespace Configuration
         }
         if (start != end)
         {
-          // Entries are decoded as Shift-JIS. A line without '=' makes IndexOf return -1 and
-          // Substring throw.
+          // Entries are decoded as Shift-JIS. A line without '=' holds no key and is passed over.
           String line = Encoding.GetEncoding("sjis").GetString(buffer, start, end - start);
-          entries.Add(new SettingEntry(section, line.Substring(0, line.IndexOf('=')), line.Substring(line.IndexOf('=') + 1)));
+          if (0 <= line.IndexOf('=')) entries.Add(new SettingEntry(section, line.Substring(0, line.IndexOf('=')), line.Substring(line.IndexOf('=') + 1)));
         }
         start = end + 1;
       }
