@@ -407,7 +407,8 @@ namespace App.PieChart {
                 path.AddLines(slice.OutlinePoints);
 
                 bool drawn = renderer.DrawFitted(g, path, slice.Label);
-                // The vertical font made above is this renderer's own.
+                // The format and the vertical font made above are this renderer's own.
+                renderer.Format.Dispose();
                 if (renderer.TextFont != this.labelFont && renderer.TextFont != slice.LabelFont) {
                     renderer.TextFont.Dispose();
                 }
