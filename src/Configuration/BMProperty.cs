@@ -15,23 +15,23 @@ namespace Configuration
         public readonly string Key;
         public readonly object Value;
 		public readonly bool KeyOnly;
-        public SettingAttribute (string n)
+        public SettingAttribute (string key)
         {
-            Key = n;
+            Key = key;
             Value = null;
 			KeyOnly = true;
         }
-        public SettingAttribute (string n, object d)
+        public SettingAttribute (string key, object defaultValue)
         {
-            Key = n;
-            Value = d;
+            Key = key;
+            Value = defaultValue;
 			KeyOnly = false;
         }
-		public SettingAttribute (string n, object d, bool dflt)
+		public SettingAttribute (string key, object defaultValue, bool keyOnly)
 		{
-			Key = n;
-			Value = d;
-			KeyOnly = dflt;
+			Key = key;
+			Value = defaultValue;
+			KeyOnly = keyOnly;
 		}
     }
 
@@ -43,9 +43,9 @@ namespace Configuration
     class ReadOnlyAttribute : Attribute
     {
         public readonly bool Enabled;
-        public ReadOnlyAttribute (bool req)
+        public ReadOnlyAttribute (bool enabled)
         {
-            Enabled = req;
+            Enabled = enabled;
         }
     }
 
@@ -57,11 +57,11 @@ namespace Configuration
         public readonly string Name;
         public readonly string Value;
         public readonly string SectionName;
-        public SettingEntry (string n, string v, string s)
+        public SettingEntry (string name, string value, string section)
         {
-            Name = n;
-            Value = v;
-            SectionName = s;
+            Name = name;
+            Value = value;
+            SectionName = section;
         }
     }
 
@@ -76,9 +76,9 @@ namespace Configuration
         /// <summary>
         /// Handlers for the value types that can be stored.
         /// </summary>
-        private List<ValueHandler> Types;
-        private ITextCodec flippedN;
-        private bool flipNaming;
+        private List<ValueHandler> Handlers;
+        private ITextCodec codec;
+        private bool useCodec;
 
         /// <summary>
         /// Handlers are tried in this list order, and SectionName starts empty until a subclass
@@ -86,28 +86,28 @@ namespace Configuration
         /// </summary>
         protected SettingsStore ()
         {
-            Types = new List<ValueHandler> ();
-            Types.Add (new StringHandler (this));
-            Types.Add (new IntHandler (this));
-            Types.Add (new LongHandler (this));
-            Types.Add (new FloatHandler (this));
-            Types.Add (new BoolHandler (this));
-            Types.Add (new DateTimeHandler (this));
+            Handlers = new List<ValueHandler> ();
+            Handlers.Add (new StringHandler (this));
+            Handlers.Add (new IntHandler (this));
+            Handlers.Add (new LongHandler (this));
+            Handlers.Add (new FloatHandler (this));
+            Handlers.Add (new BoolHandler (this));
+            Handlers.Add (new DateTimeHandler (this));
             SectionName = string.Empty;
         }
 
-        abstract protected string GetValue (string key, string defaultVal, string group);
-        abstract protected List<SettingEntry> GetEntries (string group);
-        abstract protected void SetValue (string key, string value, string group);
-        abstract protected void DeleteValue (string key, string group);
+        abstract protected string GetValue (string key, string defaultVal, string section);
+        abstract protected List<SettingEntry> GetEntries (string section);
+        abstract protected void SetValue (string key, string value, string section);
+        abstract protected void DeleteValue (string key, string section);
         internal void SetValue (string key, string value)
         { 
             string trans;
-            // Values are encoded only when flipNaming is set and a codec is present; otherwise the
+            // Values are encoded only when useCodec is set and a codec is present; otherwise the
             // text is stored as given.
-            if (flipNaming && flippedN != null)
+            if (useCodec && codec != null)
             {
-                trans = flippedN.Encode (value);
+                trans = codec.Encode (value);
             }
             else
             {
@@ -153,18 +153,18 @@ namespace Configuration
 
                 // When several SettingAttribute instances are found, their keys are joined in the
                 // order returned, while DefaultValue and KeyOnly keep the last attribute's values.
-                foreach (SettingAttribute i in m.GetCustomAttributes (typeof (SettingAttribute), false))
+                foreach (SettingAttribute attribute in m.GetCustomAttributes (typeof (SettingAttribute), false))
                 {
-                    Key  += i.Key;
-                    DefaultValue = i.Value;
-                    KeyOnly = i.KeyOnly;
+                    Key  += attribute.Key;
+                    DefaultValue = attribute.Value;
+                    KeyOnly = attribute.KeyOnly;
                 }
                 // Members with no SettingAttribute, or only empty keys, end up with an empty Key
                 // and return here with IsLoaded false.
                 if (Key.Length == 0) return;
-                foreach (ReadOnlyAttribute i in m.GetCustomAttributes (typeof (ReadOnlyAttribute), false))
+                foreach (ReadOnlyAttribute attribute in m.GetCustomAttributes (typeof (ReadOnlyAttribute), false))
                 {
-                    IsReadOnly = i.Enabled;
+                    IsReadOnly = attribute.Enabled;
                 }
 
                 member = m;
@@ -210,32 +210,32 @@ namespace Configuration
         public abstract class ValueHandler
         {
             protected readonly SettingsStore Store;
-            public ValueHandler (SettingsStore o)
+            public ValueHandler (SettingsStore store)
             {
-                Store = o;
+                Store = store;
             }
             public object LoadOrDefault (string key)
             {
                 return LoadValue (key, DefaultValue);
             }
-            abstract public object LoadValue (string key, object defaultV);
-            abstract public void SaveValue (string key, object value, object defaultV);
-            abstract public bool IsMatchingValue (object o);
-            abstract public bool IsMatchingType (Type t);
+            abstract public object LoadValue (string key, object defaultValue);
+            abstract public void SaveValue (string key, object value, object defaultValue);
+            abstract public bool IsMatchingValue (object value);
+            abstract public bool IsMatchingType (Type type);
             abstract protected object DefaultValue { get; }
         }
         private class StringHandler : ValueHandler
         {
-            public StringHandler (SettingsStore o) : base (o) {}
-            public override object LoadValue (string key, object defaultV)
+            public StringHandler (SettingsStore store) : base (store) {}
+            public override object LoadValue (string key, object defaultValue)
             {
-                return Store.GetValue (key, (string)defaultV);
+                return Store.GetValue (key, (string)defaultValue);
             }
-            public override void SaveValue (string key, object value, object defaultV)
+            public override void SaveValue (string key, object value, object defaultValue)
             {
                 // With a null default, even an empty string is written. With a non-null default,
                 // value must not be null, because Equals is called on it.
-                if  (defaultV != null && value.Equals (defaultV))
+                if  (defaultValue != null && value.Equals (defaultValue))
                 {
                     Store.DeleteValue (key);
                 }
@@ -244,13 +244,13 @@ namespace Configuration
                     Store.SetValue (key, (string)value);
                 }
             }
-            public override bool IsMatchingValue (object o)
+            public override bool IsMatchingValue (object value)
             {
-                return o is string;
+                return value is string;
             }
-            public override bool IsMatchingType (Type t)
+            public override bool IsMatchingType (Type type)
             {
-                return t == typeof (string);
+                return type == typeof (string);
             }
             protected override object DefaultValue
             {
@@ -263,20 +263,20 @@ namespace Configuration
         /// </summary>
         abstract public class TypedHandler<T> : ValueHandler where T : struct
         {
-            public TypedHandler (SettingsStore o) : base (o) {}
-            abstract protected new T LoadOrDefault (string s);
-            public override object LoadValue (string key, object defaultV)
+            public TypedHandler (SettingsStore store) : base (store) {}
+            abstract protected T Parse (string text);
+            public override object LoadValue (string key, object defaultValue)
             {
                 // The default is passed as text, so a missing key round-trips through the same
                 // parse as a stored one.
-                return LoadOrDefault (Store.GetValue (key, ToText (defaultV)));
+                return Parse (Store.GetValue (key, ToText (defaultValue)));
             }
-            public override void SaveValue (string key, object value, object defaultV)
+            public override void SaveValue (string key, object value, object defaultValue)
             {
-                // Both sides are cast to T, so value and defaultV must each be boxed as exactly T
-                // or the cast throws. A value equal to its default is deleted rather than written,
-                // so the store keeps only values that differ from the default.
-                if (defaultV != null && ((T)value).Equals ((T)defaultV))
+                // Both sides are cast to T, so value and defaultValue must each be boxed as exactly
+                // T or the cast throws. A value equal to its default is deleted rather than
+                // written, so the store keeps only values that differ from the default.
+                if (defaultValue != null && ((T)value).Equals ((T)defaultValue))
                 {
                     Store.DeleteValue (key);
                 }
@@ -285,27 +285,27 @@ namespace Configuration
                     Store.SetValue (key, ToText (value));
                 }
             }
-            public override bool IsMatchingValue (object o)
+            public override bool IsMatchingValue (object value)
             {
-                // Exact type match only; derived or nullable forms of T are not accepted. o must
-                // not be null.
-                return o.GetType () == typeof (T);
+                // Exact type match only; derived or nullable forms of T are not accepted. The value
+                // must not be null.
+                return value.GetType () == typeof (T);
             }
-            public override bool IsMatchingType (Type t)
+            public override bool IsMatchingType (Type type)
             {
-                return t == typeof (T);
+                return type == typeof (T);
             }
         }
         private class IntHandler : TypedHandler<int>
         {
-            public IntHandler (SettingsStore o) : base (o) {}
-            protected override int LoadOrDefault (string s)
+            public IntHandler (SettingsStore store) : base (store) {}
+            protected override int Parse (string text)
             {
-                int i;
-                // TryParse failure leaves i at 0, so unreadable text loads as 0, not as the
+                int value;
+                // TryParse failure leaves value at 0, so unreadable text loads as 0, not as the
                 // default passed in.
-                Int32.TryParse (s, out i);
-                return i;
+                Int32.TryParse (text, out value);
+                return value;
             }
             protected override object DefaultValue
             {
@@ -314,12 +314,12 @@ namespace Configuration
         }
         private class LongHandler : TypedHandler<long>
         {
-            public LongHandler (SettingsStore o) : base (o) {}
-            protected override long LoadOrDefault (string s)
+            public LongHandler (SettingsStore store) : base (store) {}
+            protected override long Parse (string text)
             {
-                long i;
-                Int64.TryParse (s, out i);
-                return i;
+                long value;
+                Int64.TryParse (text, out value);
+                return value;
             }
             protected override object DefaultValue
             {
@@ -328,14 +328,14 @@ namespace Configuration
         }
         private class FloatHandler : TypedHandler<float>
         {
-            public FloatHandler (SettingsStore o) : base (o) {}
-            protected override float LoadOrDefault (string s)
+            public FloatHandler (SettingsStore store) : base (store) {}
+            protected override float Parse (string text)
             {
-                float i;
+                float value;
                 // Unparseable text gives 0. Parsing and ToString both use the current culture, so
                 // stored text read under another culture may not parse.
-                float.TryParse (s, out i);
-                return i;
+                float.TryParse (text, out value);
+                return value;
             }
             protected override object DefaultValue
             {
@@ -344,14 +344,14 @@ namespace Configuration
         }
         private class BoolHandler : TypedHandler<bool>
         {
-            public BoolHandler (SettingsStore o) : base (o) {}
-            protected override bool LoadOrDefault (string s)
+            public BoolHandler (SettingsStore store) : base (store) {}
+            protected override bool Parse (string text)
             {
-                bool i;
+                bool value;
                 // Boolean.TryParse accepts only "True"/"False" (any case), which is what
                 // bool.ToString writes. Anything else loads as false.
-                Boolean.TryParse (s, out i);
-                return i;
+                Boolean.TryParse (text, out value);
+                return value;
             }
             protected override object DefaultValue
             {
@@ -360,14 +360,14 @@ namespace Configuration
         }
         private class DateTimeHandler : TypedHandler<DateTime>
         {
-            public DateTimeHandler (SettingsStore o) : base (o) {}
-            protected override DateTime LoadOrDefault (string s)
+            public DateTimeHandler (SettingsStore store) : base (store) {}
+            protected override DateTime Parse (string text)
             {
-                DateTime i;
+                DateTime value;
                 // Unparseable text yields default(DateTime), which equals DateTime.MinValue.
                 // The round-trip form keeps the kind; other text is read in the current culture.
-                DateTime.TryParse (s, null, System.Globalization.DateTimeStyles.RoundtripKind, out i);
-                return i;
+                DateTime.TryParse (text, null, System.Globalization.DateTimeStyles.RoundtripKind, out value);
+                return value;
             }
             protected override object DefaultValue
             {

@@ -10,7 +10,7 @@ namespace Configuration {
     /// </summary>
     internal class ComparerProvider: IIniSectionLoader {
 
-        public SettingsStore.ValueHandler[] LoadSections(SettingsStore store) {
+        public SettingsStore.ValueHandler[] CreateHandlers(SettingsStore store) {
             return new SettingsStore.ValueHandler[] {
                 new PointMatcher(store),
                 new SizeMatcher(store),

@@ -1,10 +1,10 @@
 namespace Configuration
 {
   /// <summary>
-  /// Returns one value handler for each section read from the store.
+  /// Returns the value handlers that this loader adds to the store.
   /// </summary>
   interface IIniSectionLoader
   {
-    SettingsStore.ValueHandler[] LoadSections(SettingsStore store);
+    SettingsStore.ValueHandler[] CreateHandlers(SettingsStore store);
   }
 }

@@ -12,7 +12,7 @@ namespace Configuration {
         /// The order matters when the store looks through handlers in sequence: the plain handler
         /// comes first and the column handler second.
         /// </summary>
-        public SettingsStore.ValueHandler[] LoadSections(SettingsStore store) {
+        public SettingsStore.ValueHandler[] CreateHandlers(SettingsStore store) {
             SettingsStore.ValueHandler[] handlers = new SettingsStore.ValueHandler[2];
             handlers[0] = new DefaultMatcher(store);
             handlers[1] = new ColumnHeaderMatcher(store);

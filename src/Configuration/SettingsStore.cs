@@ -19,16 +19,16 @@ namespace Configuration
         /// </summary>
         public void RegisterLoader<T> () where T : IIniSectionLoader, new ()
         {
-            Types.AddRange (new T ().LoadSections (this));
+            Handlers.AddRange (new T ().CreateHandlers (this));
         }
 
         internal string GetValue (string key, string defaultVal)
         {
             string value = GetValue (key, defaultVal, SectionName);
             // Undoes the encoding of SetValue (string, string), under the same condition.
-            if (flipNaming && flippedN != null)
+            if (useCodec && codec != null)
             {
-                value = flippedN.Decode (value);
+                value = codec.Decode (value);
             }
             return value;
         }
@@ -48,7 +48,7 @@ namespace Configuration
         {
             foreach (MemberBinding binding in GetBindings (target))
             {
-                ValueHandler handler = Types.Find (h => h.IsMatchingType (binding.ValueType));
+                ValueHandler handler = Handlers.Find (h => h.IsMatchingType (binding.ValueType));
                 if (handler != null)
                 {
                     binding.SetValue (handler.LoadValue (binding.Key, binding.KeyOnly ? binding.CurrentValue : binding.DefaultValue));
@@ -66,7 +66,7 @@ namespace Configuration
             foreach (MemberBinding binding in GetBindings (target))
             {
                 if (binding.IsReadOnly || binding.CurrentValue == null) continue;
-                ValueHandler handler = Types.Find (h => h.IsMatchingValue (binding.CurrentValue));
+                ValueHandler handler = Handlers.Find (h => h.IsMatchingValue (binding.CurrentValue));
                 if (handler != null)
                 {
                     handler.SaveValue (binding.Key, binding.CurrentValue, binding.KeyOnly ? null : binding.DefaultValue);
