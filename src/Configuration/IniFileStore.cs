@@ -14,11 +14,11 @@ namespace Configuration
   }
   partial class IniFileStore : SettingsStore
   {
-    private String cb;
+    private String filePath;
     /// <summary>
-    /// cb holds the INI file path that is given to every profile API call.
+    /// filePath holds the INI file path that is given to every profile API call.
     /// </summary>
-    public IniFileStore(String path) { cb = path; }
+    public IniFileStore(String path) { filePath = path; }
     private List<SettingEntry> ParseSection(Byte[] buffer, String section)
     {
       List<SettingEntry> entries = new List<SettingEntry>();
@@ -38,7 +38,7 @@ namespace Configuration
         {
           // Entries are decoded as Shift-JIS. A line without '=' holds no key and is passed over.
           String line = Encoding.GetEncoding("sjis").GetString(buffer, start, end - start);
-          if (0 <= line.IndexOf('=')) entries.Add(new SettingEntry(section, line.Substring(0, line.IndexOf('=')), line.Substring(line.IndexOf('=') + 1)));
+          if (0 <= line.IndexOf('=')) entries.Add(new SettingEntry(line.Substring(0, line.IndexOf('=')), line.Substring(line.IndexOf('=') + 1), section));
         }
         start = end + 1;
       }
@@ -47,16 +47,14 @@ namespace Configuration
     protected override String GetValue(String key, String defaultValue, String section)
     {
       StringBuilder result = new StringBuilder(4096);
-      IniFileStore.GetPrivateProfileString(section, key, defaultValue, result, 4096, cb);
+      IniFileStore.GetPrivateProfileString(section, key, defaultValue, result, 4096, filePath);
       return result.ToString();
     }
     protected override List<SettingEntry> GetEntries(String section)
     {
       Byte[] buffer = new Byte[4096];
-      IniFileStore.GetPrivateProfileSection(section, buffer, 4096, cb);
-      List<SettingEntry> entries = ParseSection(buffer, section);
-
-      return entries;
+      IniFileStore.GetPrivateProfileSection(section, buffer, 4096, filePath);
+      return ParseSection(buffer, section);
     }
     /// <summary>
     /// A null key clears the whole section. Otherwise the section is read, cleared and written back
@@ -66,26 +64,26 @@ namespace Configuration
     {
       if (key == null)
       {
-        IniFileStore.WritePrivateProfileSection(section, null, cb);
+        IniFileStore.WritePrivateProfileSection(section, null, filePath);
         return;
       }
 
       List<SettingEntry> entries = this.GetEntries(section);
 
       // Entries must be read before this clear, or nothing is left to write back.
-      IniFileStore.WritePrivateProfileSection(section, null, cb);
+      IniFileStore.WritePrivateProfileSection(section, null, filePath);
 
       foreach (SettingEntry entry in entries)
       {
-        if (!entry.Value.ToLower().Equals(key.ToLower()))
+        if (!entry.Name.ToLower().Equals(key.ToLower()))
         {
-          this.SetValue(entry.Value, entry.SectionName, section);
+          this.SetValue(entry.Name, entry.Value, section);
         }
       }
     }
     protected override void SetValue(String key, String value, String section)
     {
-      IniFileStore.WritePrivateProfileString(section, key, value, cb);
+      IniFileStore.WritePrivateProfileString(section, key, value, filePath);
     }
   }
 }
