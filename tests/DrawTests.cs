@@ -92,7 +92,7 @@ namespace PieChart.Tests {
         }
 
         /// <summary>
-        /// Fits "データ" into the outline with DrawRichLabel's padding, on the image cleared to white.
+        /// Fits "データ" into the outline with DrawLabelInSlice's padding, on the image cleared to white.
         /// </summary>
         private static bool DrawFitted(FittedTextRenderer renderer, Font font, Bitmap image, params PointF[] outline) {
             renderer.TextFont = font;

@@ -44,10 +44,10 @@ renderer.OuterBounds = new RectangleF(
 (int)_GraphHeight.Value);
 renderer.LabelFont = _FontName.Font;
 renderer.LabelColor = _FontName.ForeColor;
-renderer.LeaderGap = _YurakiCombo.SelectedIndex;
+renderer.JitterRange = _YurakiCombo.SelectedIndex;
 renderer.TitleFont = _Title.Font;
 renderer.TitleColor = _Title.ForeColor;
-renderer.UseRichLabels = _StringInGraph.Checked;
+renderer.LabelsInSlices = _StringInGraph.Checked;
 renderer.Title = _Title.Text;
 // Sorting works on a copy so the on-screen editor order stays as placed.
 List<AreaSettingEditor> settings = new List<AreaSettingEditor>(_areaSettings);

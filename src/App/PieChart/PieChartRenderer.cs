@@ -25,13 +25,13 @@ namespace App.PieChart {
         }
 
         private struct ArcPath {
-            public PointF[] Outline;
+            public PointF[] EdgeLine;
 
-            public int Sweep;
+            public int Angle;
 
-            public ArcPath(PointF[] outline, int sweep) {
-                Outline = outline;
-                Sweep = sweep;
+            public ArcPath(PointF[] edgeLine, int angle) {
+                EdgeLine = edgeLine;
+                Angle = angle;
             }
         }
 
@@ -52,29 +52,29 @@ namespace App.PieChart {
 
             public PointF[] OutlinePoints;
 
-            public bool UseRichText;
+            public bool VerticalText;
 
             /// <summary>
             /// 割合の項目
             /// </summary>
-            public PieSlice(int value, string label, Color fillColor, bool useRichText) {
+            public PieSlice(int value, string label, Color fillColor, bool verticalText) {
                 Value = value;
                 Label = label;
                 FillColor = fillColor;
                 LabelFont = null;
-                UseRichText = useRichText;
+                VerticalText = verticalText;
             }
 
             /// <summary>
             /// 割合の項目
             /// </summary>
-            public PieSlice(int value, string label, Color fillColor, Font labelFont, Color labelColor, bool useRichText) {
+            public PieSlice(int value, string label, Color fillColor, Font labelFont, Color labelColor, bool verticalText) {
                 Value = value;
                 Label = label;
                 FillColor = fillColor;
                 LabelFont = labelFont;
                 LabelColor = labelColor;
-                UseRichText = useRichText;
+                VerticalText = verticalText;
             }
         }
 
@@ -159,15 +159,15 @@ namespace App.PieChart {
         /// <summary>
         /// 誤差
         /// </summary>
-        public float LeaderGap {
+        public float JitterRange {
             get {
-                return leaderGap;
+                return jitterRange;
             }
             set {
-                leaderGap = value;
+                jitterRange = value;
             }
         }
-        private float leaderGap;
+        private float jitterRange;
 
         /// <summary>
         /// タイトルの文字
@@ -211,15 +211,15 @@ namespace App.PieChart {
         /// <summary>
         /// 説明見出しの位置を固定とする
         /// </summary>
-        public bool UseRichLabels {
+        public bool LabelsInSlices {
             get {
-                return useRichLabels;
+                return labelsInSlices;
             }
             set {
-                useRichLabels = value;
+                labelsInSlices = value;
             }
         }
-        private bool useRichLabels;
+        private bool labelsInSlices;
 
         private Random random;
 
@@ -230,7 +230,7 @@ namespace App.PieChart {
             slices = new List<PieSlice>();
 
             random = new Random();
-            leaderGap = 2f;
+            jitterRange = 2f;
             labelColor = Color.Black;
         }
 
@@ -252,8 +252,8 @@ namespace App.PieChart {
             CreateOutline(g, borderPen, center, radius);
 
             // 見出し線設定
-            center.X += Jitter(leaderGap * 2, 0);
-            center.Y += Jitter(leaderGap * 2, 0);
+            center.X += Jitter(jitterRange * 2, 0);
+            center.Y += Jitter(jitterRange * 2, 0);
             DrawSlices(g, center, radius);
 
             // 割合描画
@@ -307,26 +307,26 @@ namespace App.PieChart {
                 List<PointF> points = new List<PointF>();
 
                 // 前
-                points.AddRange(previous.Outline);
+                points.AddRange(previous.EdgeLine);
 
                 // 項目
                 foreach (AnglePoint direction in directions) {
                     // Adds the outline points between the two edges. The edge angles themselves
                     // also qualify, so the arc repeats the point each edge line ends on.
-                    if (previous.Sweep <= direction.Angle && direction.Angle <= next.Sweep) {
+                    if (previous.Angle <= direction.Angle && direction.Angle <= next.Angle) {
                         points.Add(direction.Location);
                     }
                 }
 
                 // 次
                 if (total == 100) {
-                    for (int i = first.Outline.Length - 1; 0 <= i; i--) {
-                        points.Add(first.Outline[i]);
+                    for (int i = first.EdgeLine.Length - 1; 0 <= i; i--) {
+                        points.Add(first.EdgeLine[i]);
                     }
                 } else {
 
-                    for (int j = next.Outline.Length - 1; 0 <= j; j--) {
-                        points.Add(next.Outline[j]);
+                    for (int j = next.EdgeLine.Length - 1; 0 <= j; j--) {
+                        points.Add(next.EdgeLine[j]);
                     }
                 }
 
@@ -353,9 +353,6 @@ namespace App.PieChart {
             // 位置
             List<RectangleF> placed = new List<RectangleF>();
 
-            // 描画
-            Pen pen = new Pen(borderPen.Color);
-
             // 項目ループ
             int total = 0;
             foreach (PieSlice slice in slices) {
@@ -376,18 +373,17 @@ namespace App.PieChart {
                 }
 
                 // 描画ルーチン
-                if (this.useRichLabels && DrawRichLabel(slice, g)) {
+                if (this.labelsInSlices && DrawLabelInSlice(slice, g)) {
                     continue;
                 }
-                DrawLabel(slice, total, g, center, radius, ref placed);
+                DrawLabel(slice, total, g, center, radius, placed);
             }
-            pen.Dispose();
         }
 
         /// <summary>
         /// グラフ描画
         /// </summary>
-        private bool DrawRichLabel(PieSlice slice, Graphics g) {
+        private bool DrawLabelInSlice(PieSlice slice, Graphics g) {
             FittedTextRenderer renderer = new FittedTextRenderer();
             renderer.Format.Alignment = StringAlignment.Center;
             renderer.Format.LineAlignment = StringAlignment.Center;
@@ -395,7 +391,7 @@ namespace App.PieChart {
             renderer.TextColor = slice.LabelFont == null ? this.labelColor : slice.LabelColor;
             renderer.TextFont = slice.LabelFont == null ? this.labelFont : slice.LabelFont;
 
-            if (slice.UseRichText) {
+            if (slice.VerticalText) {
                 try {
                     // The last argument makes it a vertical font; if the font cannot be created,
                     // the plain font is kept.
@@ -419,7 +415,7 @@ namespace App.PieChart {
         /// <summary>
         /// 項目描画
         /// </summary>
-        private void DrawLabel(PieSlice slice, int total, Graphics g, PointF center, SizeF radius, ref List<RectangleF> placed) {
+        private void DrawLabel(PieSlice slice, int total, Graphics g, PointF center, SizeF radius, List<RectangleF> placed) {
 
             Font font = slice.LabelFont == null ? this.labelFont : slice.LabelFont;
 
@@ -431,7 +427,7 @@ namespace App.PieChart {
             int middle = total - slice.Value / 2;
             // Converts the percentage into radians clockwise from the top, since X uses sin and Y
             // uses -cos; 25% gives π/2, the right side.
-            float angle = middle / 100f * 2 * 3.1415927f;
+            float angle = middle / 100f * 2 * (float)Math.PI;
 
             RectangleF bounds = RectangleF.Empty;
             // Slices below 10% get their label outside the circle with a leader line; larger ones
@@ -439,13 +435,11 @@ namespace App.PieChart {
             if (slice.Value < 10) {
 
                 // 線
-                PointF lineStart;
-                lineStart = default(PointF);
+                PointF lineStart = default(PointF);
                 lineStart.X = (float)Math.Sin(angle) * radius.Width * 0.75f + center.X;
                 lineStart.Y = -(float)Math.Cos(angle) * radius.Height * 0.75f + center.Y;
 
-                PointF lineEnd;
-                lineEnd = default(PointF);
+                PointF lineEnd = default(PointF);
 
                 // サークル位置探索
                 for (float distance = 1.1f; distance < 2f; distance += 0.1f) {
@@ -493,15 +487,11 @@ namespace App.PieChart {
         /// </summary>
         private RectangleF GetLabelBounds(Graphics g, string text, Font font, PointF center, SizeF radius, float angle, float distance) {
 
-            // 描画
-            Pen pen = new Pen(borderPen.Color);
-
             // 大きさ
             SizeF size = g.MeasureString(text, font);
 
             // 位置
-            PointF location;
-            location = default(PointF);
+            PointF location = default(PointF);
 
             location.X = (float)Math.Sin(angle) * radius.Width * distance + center.X;
             location.Y = -(float)Math.Cos(angle) * radius.Height * distance + center.Y;
@@ -529,7 +519,6 @@ namespace App.PieChart {
             if (pieBounds.Bottom < bounds.Bottom) {
                 bounds.Y = pieBounds.Bottom - size.Height;
             }
-            pen.Dispose();
 
             return bounds;
         }
@@ -538,15 +527,12 @@ namespace App.PieChart {
         /// 円を描画
         /// </summary>
         private ArcPath GetEdge(Graphics g, Pen pen, PointF center, int angle) {
-            PointF[] points;
-
             // 検索
             foreach (AnglePoint direction in directions) {
                 // Uses the first outline point at or past the requested angle, so edges snap
                 // upward to the 3-degree grid; a request for 40 lands on 42.
                 if (angle <= direction.Angle) {
-                    points = CreateEdgeLine(g, pen, center, direction.Location);
-                    return new ArcPath(points, direction.Angle);
+                    return new ArcPath(CreateEdgeLine(g, pen, center, direction.Location), direction.Angle);
                 }
             }
 
@@ -560,15 +546,15 @@ namespace App.PieChart {
         /// </summary>
         private PointF[] CreateEdgeLine(Graphics g, Pen pen, PointF center, PointF location) {
             // Four steps from the centre to the outline point. The inner points wobble by up to
-            // leaderGap like the outline; the ends stay put, so every edge meets the centre and the
-            // outline.
+            // jitterRange like the outline; the ends stay put, so every edge meets the centre and
+            // the outline.
             PointF[] points = new PointF[5];
             for (int i = 0; i < points.Length; i++) {
                 float rate = i / (float)(points.Length - 1);
                 points[i] = new PointF(center.X + (location.X - center.X) * rate, center.Y + (location.Y - center.Y) * rate);
                 if (0 < i && i < points.Length - 1) {
-                    points[i].X += Jitter(leaderGap, 0);
-                    points[i].Y += Jitter(leaderGap, 0);
+                    points[i].X += Jitter(jitterRange, 0);
+                    points[i].Y += Jitter(jitterRange, 0);
                 }
             }
             return points;
@@ -592,15 +578,15 @@ namespace App.PieChart {
                 if (nextStep <= angle) {
                     // Adds half of the previous offset to the new random value, so successive
                     // offsets drift instead of jumping independently; each new value is within
-                    // plus or minus leaderGap of that half.
-                    offset = Jitter(leaderGap, offset / 2);
+                    // plus or minus jitterRange of that half.
+                    offset = Jitter(jitterRange, offset / 2);
                     nextStep += 10;
                 }
 
                 // Degrees to radians: angle / 360 turns times 2π, so 90 becomes π/2.
-                float radian = angle / 360f * 2 * 3.1415927f;
-                float x = (float)Math.Sin(radian) * (float)radius.Width + center.X;
-                float y = -(float)Math.Cos(radian) * (float)radius.Height + center.Y;
+                float radian = angle / 360f * 2 * (float)Math.PI;
+                float x = (float)Math.Sin(radian) * radius.Width + center.X;
+                float y = -(float)Math.Cos(radian) * radius.Height + center.Y;
                 // The same offset is added to x and y, so the point moves along a diagonal rather
                 // than along the radius.
                 x += offset;
